@@ -24,9 +24,12 @@ namespace Tests
             }
         }
 
-        /// <summary>A combo on a shown launching form, bound to a one-row table.</summary>
-        static RptDataDefCombo OnForm(DataTable bound)
+        /// <summary>A combo on a shown launching form, bound to a one-row table of one column.</summary>
+        static RptDataDefCombo OnForm(string column, string value)
         {
+            DataTable bound = new DataTable();
+            bound.Columns.Add(column);
+            bound.Rows.Add(value);
             LaunchForm form = new LaunchForm();
             RptDataDefCombo combo = new RptDataDefCombo { EpiDV = new EpiDataView { dataView = bound.DefaultView } };
             form.Controls.Add(combo);
@@ -45,10 +48,8 @@ namespace Tests
         public void FilterColumnNarrowsTheListToTheBoundRowsValue()
         {
             Save("C1", "AR", "C2", "Base", "C3", "AP", "C4", "O'Neil");
-            DataTable bound = new DataTable();
-            bound.Columns.Add("RptTypeID");
-            bound.Rows.Add("AR");
-            RptDataDefCombo combo = OnForm(bound);
+            RptDataDefCombo combo = OnForm("RptTypeID", "AR");
+            DataTable bound = combo.EpiDV.dataView.Table;
             combo.FilterColumnID = "RptTypeID";
             Assert.Equal(new[] { "C1", "C2" }, DroppedDownList(combo));
 
@@ -66,10 +67,7 @@ namespace Tests
         public void FilterOnAnotherColumnTakesOnlyThatValue()
         {
             Save("F1", "", "F2", "");
-            DataTable bound = new DataTable();
-            bound.Columns.Add("RptDefID");
-            bound.Rows.Add("F2");
-            RptDataDefCombo combo = OnForm(bound);
+            RptDataDefCombo combo = OnForm("RptDefID", "F2");
             combo.FilterColumnID = "RptDefID";
             Assert.Equal(new[] { "F2" }, DroppedDownList(combo));
         }
@@ -80,10 +78,7 @@ namespace Tests
             Save("R1", "", "R2", "", "R3", "");
             RptDataDefImpl.ReportDataDefs.Rows.Add("REPORT16", "R1");
             RptDataDefImpl.ReportDataDefs.Rows.Add("REPORT16", "R3");
-            DataTable bound = new DataTable();
-            bound.Columns.Add("ReportID");
-            bound.Rows.Add("REPORT16");
-            RptDataDefCombo combo = OnForm(bound);
+            RptDataDefCombo combo = OnForm("ReportID", "REPORT16");
             combo.ReportColumnName = "ReportID";
             Assert.Equal(new[] { "R1", "R3" }, DroppedDownList(combo));
         }
