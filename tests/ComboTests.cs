@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using Ice.Adapters;
 using Ice.Adapters.Controls;
 using Ice.Lib.Framework;
@@ -60,7 +62,7 @@ namespace Tests
             bound.Rows[0]["RptTypeID"] = "O'Neil";
             Assert.Equal(new[] { "C2", "C4" }, DroppedDownList(combo));
             bound.Rows[0]["RptTypeID"] = "";
-            Assert.Equal(new[] { "C2", "C4" }, DroppedDownList(combo));
+            Assert.Superset(new HashSet<string> { "C1", "C2", "C3", "C4", "C5" }, new HashSet<string>(DroppedDownList(combo)));
         }
 
         [Fact]
@@ -81,6 +83,16 @@ namespace Tests
             RptDataDefCombo combo = OnForm("ReportID", "REPORT16");
             combo.ReportColumnName = "ReportID";
             Assert.Equal(new[] { "R1", "R3" }, DroppedDownList(combo));
+
+            // One adapter serves every drop-down and goes with the combo; with no current row the
+            // list is not narrowed to a report.
+            FieldInfo field = typeof(RptDataDefCombo).GetField("adapter", BindingFlags.NonPublic | BindingFlags.Instance);
+            RptDataDefAdapter adapter = (RptDataDefAdapter)field.GetValue(combo);
+            combo.EpiDV.dataView.Table.Rows.Clear();
+            Assert.Superset(new HashSet<string> { "R1", "R2", "R3" }, new HashSet<string>(DroppedDownList(combo)));
+            Assert.Same(adapter, field.GetValue(combo));
+            combo.Dispose();
+            Assert.Null(adapter.BusinessObject);
         }
     }
 }

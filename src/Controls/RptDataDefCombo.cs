@@ -65,9 +65,9 @@ namespace Ice.Adapters.Controls
                         return;
                     }
                     bool invalidated = true;
-                    // The cached list is marked invalid only when the filter actually changes to a
-                    // non-blank value; an unchanged or blank filter keeps the current rows.
-                    if (base.SearchFilter == value || value.Trim().Length == 0)
+                    // The cached list is marked invalid only when the filter actually changes; an
+                    // unchanged filter, or a blank one after a blank one, keeps the current rows.
+                    if (base.SearchFilter == value || (value.Trim().Length == 0 && base.SearchFilter.Trim().Length == 0))
                     {
                         invalidated = false;
                     }
@@ -149,17 +149,23 @@ namespace Ice.Adapters.Controls
                 }
             }
 
-            // When a report column is set, the list is fetched directly through a new adapter
-            // using the report ID from the current row, instead of through the normal retriever.
+            // When a report column is set, the list is fetched directly through the combo's own
+            // adapter using the report ID from the current row, instead of through the normal retriever.
             if (reportColumnName != string.Empty)
             {
-                // A new adapter and connection are created on every retrieve.
-                adapter = new RptDataDefAdapter(this.TopLevelControl);
-                adapter.BOConnect();
+                // The adapter is created and connected on the first retrieve and kept for the next.
+                if (adapter == null)
+                {
+                    adapter = new RptDataDefAdapter(this.TopLevelControl);
+                    adapter.BOConnect();
+                }
 
-                // This reads the current row without the HasRow check used above, so it relies on
-                // the bound view having a row.
-                string reportID = this.EpiDV.dataView[this.EpiDV.Row][reportColumnName].ToString();
+                // With no current row the report ID stays empty, as the filter value does above.
+                string reportID = string.Empty;
+                if (EpiDV != null && EpiDV.HasRow)
+                {
+                    reportID = this.EpiDV.dataView[this.EpiDV.Row][reportColumnName].ToString();
+                }
                 bool mp;
                 DataSet ds = null;
                 // A page size and page of zero are passed here; the meaning of zero is decided by
@@ -178,6 +184,19 @@ namespace Ice.Adapters.Controls
         protected override IEpiAdapter GetAdapter()
         {
             return new RptDataDefAdapter(this.Sender);
+        }
+
+        /// <summary>
+        /// Releases the report list's adapter with the combo.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && adapter != null)
+            {
+                adapter.Dispose();
+                adapter = null;
+            }
+            base.Dispose(disposing);
         }
     }
 }
