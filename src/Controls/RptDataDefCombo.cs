@@ -166,11 +166,10 @@ namespace Ice.Adapters.Controls
                 {
                     reportID = this.EpiDV.dataView[this.EpiDV.Row][reportColumnName].ToString();
                 }
-                bool mp;
-                DataSet ds = null;
+                bool morePages;
                 // A page size and page of zero are passed here; the meaning of zero is decided by
                 // the server.
-                ds = adapter.GetRptDataDefList(SearchFilter, reportID, 0, 0, out mp);
+                DataSet ds = adapter.GetRptDataDefList(SearchFilter, reportID, 0, 0, out morePages);
                 
                 ((DataView)base.DataSource).Table.DataSet.Clear();
                 ((DataView)base.DataSource).Table.DataSet.Merge(ds, false, MissingSchemaAction.Ignore);
