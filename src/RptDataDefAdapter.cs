@@ -777,8 +777,6 @@ namespace Ice.Adapters
 
         public DataSet GetListByReportSearch(SearchOptions opts, out bool MorePages)
         {
-            // Overwritten by GetRptDataDefList; the initial value is never returned.
-            MorePages = true;
             string whereClauseBase = string.Empty;
             string rptDefId = string.Empty;
 
@@ -1012,7 +1010,6 @@ namespace Ice.Adapters
             }
             catch (Exception ex)
             {
-                dsDuplicate = null;
                 ExceptionBox.Show(ex);
             }
             return dsDuplicate;
