@@ -78,9 +78,9 @@ namespace Tests
         public void ReportColumnListsTheReportsDefinitions()
         {
             Save("R1", "", "R2", "", "R3", "");
-            RptDataDefImpl.ReportDataDefs.Rows.Add("REPORT16", "R1");
-            RptDataDefImpl.ReportDataDefs.Rows.Add("REPORT16", "R3");
-            RptDataDefCombo combo = OnForm("ReportID", "REPORT16");
+            RptDataDefImpl.ReportDataDefs.Rows.Add("COMBOREPORT", "R1");
+            RptDataDefImpl.ReportDataDefs.Rows.Add("COMBOREPORT", "R3");
+            RptDataDefCombo combo = OnForm("ReportID", "COMBOREPORT");
             combo.ReportColumnName = "ReportID";
             Assert.Equal(new[] { "R1", "R3" }, DroppedDownList(combo));
 
